@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
-using Assets.Room.Ball;
 using Assets._Scripts.Infrastructure.Screen;
-using Assets._Scripts.Infrastructure.States;
 using UnityEngine;
 
 /// <summary>

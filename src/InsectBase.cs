@@ -315,7 +315,7 @@ public class InsectBase : InputListener, IPositionProvider
 		source.clip = clip;
 		source.loop = loop;
 		source.volume = volume;
-		AudioManager.Play(source, loop ? AudioType.Effect : AudioType.Sound, delay);
+		AudioManager.Play(source, loop ? AudioType.FlySound : AudioType.SlapSound, delay);
 
 		// Each clip schedules a callback at its length; the Feed and Flying ones lower the shared
 		// counters again.

@@ -39,7 +39,7 @@ public class MosquitoBase : InsectBase
     {
         // No attack timing runs while in a wave, off the Fly state, after the monkey dies or once
         // inactivated.
-        if (isInWave || State != InsectState.Fly || monkey.State == MonkeyState.Dead || inActive)
+        if (isInWave || State != InsectState.Flying || monkey.State == MonkeyState.Dead || inActive)
         {
             return;
         }
@@ -66,7 +66,7 @@ public class MosquitoBase : InsectBase
     {
         if (isDemo)
         {
-            if (value != InsectState.Fly)
+            if (value != InsectState.Flying)
             {
                 return;
             }

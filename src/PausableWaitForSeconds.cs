@@ -28,13 +28,13 @@ public class PausableWaitForSeconds
             return null;
         }
 
-        // While paused, lastChecked is not advanced either. The first unpaused poll after a pause
-        // therefore adds the paused time as well.
-        if (!PauseHelper.IsPaused)  // 是的，如果处于暂停状态，那么 deltaTime 会一直为 0 ，如果修改了这个函数，那么 0.2s 暂停之后，1.2s 的等待则会直接中止
+        // Time since the last poll counts only when not paused; lastChecked moves on every poll,
+        // so time spent paused is never added later.
+        if (!PauseHelper.IsPaused)
         {
             deltaTime += (Time.time - lastChecked);
-            lastChecked = Time.time;
         }
+        lastChecked = Time.time;
 
         return new WaitForSeconds(resolution);
     }

@@ -25,7 +25,7 @@ public class PregnantMosquito : MosquitoBase
     {
         if (isDemo)
         {
-            if (value != InsectState.Fly)
+            if (value != InsectState.Flying)
             {
                 return;
             }

@@ -536,7 +536,7 @@ public class SceneReferences : MonoBehaviour
 			}
 		}
 
-        if (currentStage.GameType == GameType.EitherGame)
+        if (currentStage.GameType == GameType.Survival)
         {
             if (monkey.IsDead || noRemainingMosquitos)
             {
@@ -574,7 +574,7 @@ public class SceneReferences : MonoBehaviour
 				showLevelIndex = 0;
 			}
 		}
-		this.Overlay.Show(WinLoseOverlayClosed, win ? OverlayType.Victory : OverlayType.Defeat, starStatistics, 0, showLevelIndex, showStageIndex);
+		this.Overlay.Show(WinLoseOverlayClosed, win ? OverlayType.Win : OverlayType.Lose, starStatistics, 0, showLevelIndex, showStageIndex);
 
 
         this.ForEachInsect<MosquitoBase>(m => m.InActivate());
@@ -789,7 +789,7 @@ public class SceneReferences : MonoBehaviour
             this.FriendlyBar.SetActive(true);
         }
         // TYPE EITHER
-        if (currentStage.GameType == GameType.EitherGame)
+        if (currentStage.GameType == GameType.Survival)
         {
             this.Timer.SetActive(false);
             this.FriendlyBar.SetActive(false);
@@ -870,7 +870,7 @@ public class SceneReferences : MonoBehaviour
                         float waitSeconds = useNextWaveInterval ? waveInStage.NextWaveInterval.Random() : waveInStage.NextWaveIntervalAfterLast.Random();
 
                         bool instantStart = waveInStage.NextWaveInstantlyIfAllAreSplat;
-                        if (stageInLevel.NextWaveInstantlyIfAllAreSplat != NextWaveInstantlyIfAllAreSplatEnum.Inherit) {
+                        if (stageInLevel.NextWaveInstantlyIfAllAreSplat != NextWaveInstantlyIfAllAreSplatEnum.DoNotOverride) {
                             instantStart = stageInLevel.NextWaveInstantlyIfAllAreSplat == NextWaveInstantlyIfAllAreSplatEnum.True;
                         }
 

@@ -144,7 +144,7 @@ public class TitleMenu : MenuBase, IActionListener {
 		
 		// Unlocks the game when the device clock is earlier than the fixed date.
 		if(DateTime.Compare(DateTime.Now,new DateTime(2013,1,1) )<0) {
-			SceneReferences.Instance.unlockGame();	
+			SceneReferences.Instance.unlockGame(false);	
 		}
 		
 	}
