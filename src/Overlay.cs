@@ -52,7 +52,8 @@ public class Overlay : MonoBehaviour, IActionListener {
 		bool showLevel = level >= 0 && stage >= 0;
 		LevelText.gameObject.SetActiveRecursively(showLevel);
 		if (showLevel) {
-			LevelText.text = string.Format("Level {0}  Stage {1}", level + 1, stage + 1);
+			// A level past the last one (the pause in endless mode passes 7) is the endless level.
+			LevelText.text = level < SceneReferences.Instance.Levels.Length ? string.Format("Level {0}  Stage {1}", level + 1, stage + 1) : "Endless";
 		}
 
 		UnlockFailedText.SetActiveRecursively(type == OverlayType.Unlock && showUnlockFailed);

@@ -323,7 +323,8 @@ namespace UnityEngine
             {
                 Vector3 p = t.position;
                 Vector3 s = t.lossyScale;
-                string extra = sprite.tintColor == Color.white ? string.Empty : string.Format(" tint {0:0.00}", sprite.tintColor.r);
+                string extra = sprite.image == null || g.name.StartsWith(sprite.image.name) ? string.Empty : " image " + sprite.image.name;
+                extra += sprite.tintColor == Color.white ? string.Empty : string.Format(" tint {0:0.00}", sprite.tintColor.r);
                 extra += sprite.alpha >= 1f ? string.Empty : string.Format(" alpha {0:0.00}", sprite.alpha);
                 parts.Add(string.Format("sprite at ({0:0}, {1:0}) size {2:0}x{3:0}{4}", p.x, p.y, s.x, s.y, extra));
             }
