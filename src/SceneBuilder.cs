@@ -200,7 +200,7 @@ public static class SceneBuilder
 
 	static T Insect<T> (Transform templates, MosquitoType type, float size, AudioClip attackSound) where T : InsectBase
 	{
-		GameObject insect = Child (templates, type.ToString (), 0, 0, 10);
+		GameObject insect = Child (templates, type.ToString (), 0, 0, -5);
 		insect.SetActive (false);
 		OTAnimatingSprite sprite = insect.AddComponent<OTAnimatingSprite> ();
 		sprite.size = new Vector2 (size, size);
@@ -220,7 +220,7 @@ public static class SceneBuilder
 
 	static OTSprite Splat (Transform templates, string name, float size, AudioClip sound)
 	{
-		OTSprite sprite = Sprite (templates, name, 0, 0, 5, size, size);
+		OTSprite sprite = Sprite (templates, name, 0, 0, -4, size, size);
 		sprite.gameObject.SetActive (false);
 		sprite.gameObject.AddComponent<AudioSource> ().clip = sound;
 		sprite.gameObject.AddComponent<DisArmSplat> ();
