@@ -788,7 +788,7 @@ public class SceneReferences : MonoBehaviour
             this.Timer.SetActive(false);
             this.FriendlyBar.SetActive(true);
         }
-        // TYPE EITHER
+        // TYPE SURVIVAL
         if (currentStage.GameType == GameType.Survival)
         {
             this.Timer.SetActive(false);
