@@ -17,7 +17,7 @@ public static class AudioManager {
 	public static void PlayMusic (AudioClip clip, bool loop) {
 
 		if (music == null) {
-			music = new GameObject("Music").AddComponent<AudioSource>();
+			music = new GameObject("Music Player").AddComponent<AudioSource>();
 		}
 
 		Settings settings = SceneReferences.Instance.Settings;

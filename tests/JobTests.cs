@@ -33,7 +33,7 @@ public class JobTests
     {
         string[] show = Host.Shows(Host.Run(Host.NewPrefs(), "wait 3", "show")).Single();
         Assert.True(Host.Has(show, "Title Menu Title", "Swat the mosquitoes!"));
-        Assert.True(Host.Has(show, "Music:", "plays Title Music (loop)"));
+        Assert.True(Host.Has(show, "Music Player", "plays Title Music (loop)"));
         Assert.Contains(show, l => l.Contains(" (#") && l.Contains("sprite at") && !l.Contains("[tap]"));
     }
 
@@ -163,7 +163,7 @@ public class JobTests
         string[] show = Host.Shows(Host.Run(prefs, "tap Music", "tap Sound", "show")).Single();
         Assert.True(Host.Has(show, "Music: sprite", "tint 0.50"));
         Assert.True(Host.Has(show, "Sound: sprite", "tint 0.50"));
-        Assert.False(Host.Has(show, "Music:", "plays"));
+        Assert.False(Host.Has(show, "Music Player", "plays"));
         XElement settings = Host.Settings(prefs);
         foreach (string name in new[] { "Music", "FlySound", "SlapSound", "UISound" })
         {
@@ -218,7 +218,7 @@ public class JobTests
         Host.Run(prefs, Script(ToFirstStage, "tap Resume", Host.SwatFor(30, "Basic", "Speedy"), "tap Menu", "wait 1", "tap Music"));
         List<string[]> shows = Host.Shows(Host.Run(prefs, "show", "tap Adults", "wait 1", "tap Level 1", "wait 1", "show"));
         Assert.True(Host.Has(shows[0], "Music: sprite", "tint 0.50"));
-        Assert.False(Host.Has(shows[0], "Music:", "plays"));
+        Assert.False(Host.Has(shows[0], "Music Player", "plays"));
         Assert.True(Host.Has(shows[1], "Stage 1 Star 3"));
         Assert.True(Host.Has(shows[1], "Stage 2:", "tint 0.50"));
 
