@@ -399,7 +399,7 @@ public static class SceneBuilder
 	static Overlay BuildOverlay (Transform root)
 	{
 		GameObject overlayObject = Child (root, "Overlay", 0, 0, -50);
-		Sprite (overlayObject.transform, "Overlay Backdrop", 0, 0, 1, 1000, 700).gameObject.AddComponent<BoxCollider> ();
+		Sprite (overlayObject.transform, "Overlay Backdrop", 0, 0, 1, 1600, 1000).gameObject.AddComponent<BoxCollider> ();
 		Overlay overlay = overlayObject.AddComponent<Overlay> ();
 		overlay.MessageText = Text (overlayObject.transform, "Overlay Message", string.Empty, 0, 280);
 		overlay.LevelText = Text (overlayObject.transform, "Overlay Level", string.Empty, 0, 220);

@@ -117,8 +117,8 @@ public class JobTests
     [Fact]
     public void PauseByButtonEscapeOrTheAppLeavingOffersMenuRestartResumeAndHowToPlay()
     {
-        string output = Host.Run(Host.NewPrefs(), Script(ToFirstStage, "tap Resume", "wait 1",
-            "tap Pause", "show", "tap Resume", "wait 1", "key escape", "show", "tap How To Play", "wait 1",
+        string output = Host.Run(Host.NewPrefs(), Script(ToFirstStage, "tap Resume", "wait 0.5",
+            "tap Pause", "tap Basic", "show", "tap Resume", "wait 1", "key escape", "show", "tap How To Play", "wait 1",
             "pause", "show", "resume", "tap Restart", "wait 1", "show", "tap Pause", "tap Menu", "wait 1", "show"));
         List<string[]> shows = Host.Shows(output);
         for (int i = 0; i < 3; i++)
@@ -126,6 +126,7 @@ public class JobTests
             Assert.True(Host.Has(shows[i], "Overlay Message", "Paused"));
             Assert.True(Host.Has(shows[i], "How To Play:", "[tap]"));
         }
+        Assert.DoesNotContain(shows[0], l => l.Contains("plays Slap"));
         Assert.Contains("Analytics NoWinNoLossRemainingCount level=0 stage=0", output);
         Assert.False(Host.Has(shows[3], "Overlay Message"));
         Assert.True(Host.Has(shows[3], "The Monkey"));
