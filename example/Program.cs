@@ -3,6 +3,7 @@
 //   tap NAME | tap X Y | key escape | wait SECONDS | pause | resume | show | quit
 // It prints what the game logs as it happens, and ends on quit, end of input or Application.Quit.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using UnityEngine;
@@ -87,7 +88,8 @@ static class Program
         return 0;
     }
 
-    /// <summary>Taps a screen point, or the first active tappable object on screen whose name starts with the words.</summary>
+    /// <summary>Taps a screen point, or the first active tappable object on screen whose name starts with the words:
+    /// a part of one that nothing covers where there is one, as a user taps what they can reach, else its centre.</summary>
     static void Tap(string[] words)
     {
         float x, y;
@@ -98,9 +100,11 @@ static class Program
             return;
         }
         string name = string.Join(" ", words);
-        foreach (GameObject target in Player.Tappable().Where(g => g.name.StartsWith(name, StringComparison.OrdinalIgnoreCase)))
+        GameObject[] targets = Player.Tappable().Where(g => g.name.StartsWith(name, StringComparison.OrdinalIgnoreCase)).ToArray();
+        var points = targets.SelectMany(t => Parts(t).Where(p => HitAt(p) == t).Select(p => (t, p)))
+            .Concat(targets.Select(t => (t, Camera.main.WorldToScreenPoint(t.transform.position))));
+        foreach (var (target, point) in points)
         {
-            Vector3 point = Camera.main.WorldToScreenPoint(target.transform.position);
             if (point.x >= 0 && point.y >= 0 && point.x <= Screen.width && point.y <= Screen.height)
             {
                 Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "tap {0} at ({1:0}, {2:0})", target.name, point.x, point.y));
@@ -109,6 +113,22 @@ static class Program
             }
         }
         Console.WriteLine("nothing to tap: " + name);
+    }
+
+    /// <summary>The screen points of the object's centre and of four points near the corners of its box.</summary>
+    static IEnumerable<Vector3> Parts(GameObject target)
+    {
+        Vector3 size = Vector3.Scale(target.transform.lossyScale, target.GetComponent<BoxCollider>().size) * 0.4f;
+        foreach (Vector2 corner in new[] { Vector2.zero, new Vector2(-1, -1), new Vector2(1, -1), new Vector2(-1, 1), new Vector2(1, 1) })
+        {
+            yield return Camera.main.WorldToScreenPoint(target.transform.position + new Vector3(corner.x * size.x, corner.y * size.y, 0));
+        }
+    }
+
+    static GameObject HitAt(Vector3 point)
+    {
+        RaycastHit hit;
+        return Physics.Raycast(Camera.main.ScreenPointToRay(point), out hit) ? hit.collider.gameObject : null;
     }
 
     /// <summary>As in the engine, an exception in the game's input handling is logged and play goes on.</summary>

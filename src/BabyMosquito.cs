@@ -15,8 +15,8 @@ public class BabyMosquito : MosquitoBase {
 		
 		base.Start();
 		
-		// Multiplies the speed on every tween update, so the scaling compounds each frame rather
-		// than setting one final factor.
+		// Each tween update swaps the factor last applied for the new one, so the speed starts at 0.8
+		// of the parent's and eases up to all of it.
 		iTween.ValueTo(gameObject, iTween.Hash("from", 0.8, "to", 1d, "time", SpeedUpTime.Random(), "onupdate", "SpeedUpOnUpdate", "easetype", SpeedUpEase));
 	}
 	
@@ -37,8 +37,11 @@ public class BabyMosquito : MosquitoBase {
 		}
 	}
 	
+	float speedUpFactor = 1f;
+
 	private void SpeedUpOnUpdate(float value) {
-		FlyBehaviourProvider.Speed *= value;
+		FlyBehaviourProvider.Speed *= value / speedUpFactor;
+		speedUpFactor = value;
 	}
 
 }

@@ -122,11 +122,11 @@ public class DefaultFlyBehaviourProvider : MonoBehaviour, IFlyBehaviourProvider 
             return;
         }
 
-        // The randomized values are assigned by reference, so a later Multiply on one provider
-        // affects both.
-        flyBehaviourProvider.SpeedRange = SpeedRange;
-        flyBehaviourProvider.DeltaSpeed = DeltaSpeed;
-        flyBehaviourProvider.ChangeInterval = ChangeInterval;
+        // The randomized values are copied, so a later Multiply or constraint on one provider
+        // leaves the other as it is.
+        flyBehaviourProvider.SpeedRange = new IntRandomizedValue(SpeedRange.MinimumValue, SpeedRange.MaximumValue);
+        flyBehaviourProvider.DeltaSpeed = new IntRandomizedValue(DeltaSpeed.MinimumValue, DeltaSpeed.MaximumValue);
+        flyBehaviourProvider.ChangeInterval = new IntRandomizedValue(ChangeInterval.MinimumValue, ChangeInterval.MaximumValue);
         flyBehaviourProvider.FlyAreaBorder = this.FlyAreaBorder;
         flyBehaviourProvider.TiltFactor = this.TiltFactor;
     }
@@ -156,10 +156,11 @@ public class DefaultFlyBehaviourProvider : MonoBehaviour, IFlyBehaviourProvider 
             }
 
             Vector2 position;
-            // Wave followers keep a fixed offset from the leader and copy its speed.
+            // Wave followers keep a fixed offset from where the wave last put the leader and copy its
+            // speed; only the wave reads the leader's Position, so it steps once a frame.
             if (leader != null)
             {
-                position = leader.Position + offset;
+                position = ((DefaultFlyBehaviourProvider)leader).positionProvider.Position + offset;
                 speed = leader.Speed;
 
                 UpdateFlipHorizontal();
@@ -253,8 +254,8 @@ public class DefaultFlyBehaviourProvider : MonoBehaviour, IFlyBehaviourProvider 
 
     public void GetRandomAimAt()
     {
-        AimAt.x = AimAtBoundsPercent.RandomWithRandomSign() * (maxX - FlyAreaBorder.x * 2) + FlyAreaBorder.x;
-        AimAt.y = AimAtBoundsPercent.RandomWithRandomSign() * (maxY - FlyAreaBorder.y * 2) + FlyAreaBorder.y;
+        AimAt.x = AimAtBoundsPercent.RandomWithRandomSign() * (maxX - FlyAreaBorder.x);
+        AimAt.y = AimAtBoundsPercent.RandomWithRandomSign() * (maxY - FlyAreaBorder.y);
     }
 
     void FixDirection()

@@ -177,7 +177,7 @@ public class GameScreen
     {
         var result = false;
         var pattern = gameObject.transform;
-        gameObject.DoRecursively<Transform>(t => result |= (t == pattern));
+        LevelRoot.DoRecursively<Transform>(t => result |= (t == pattern));
         return result;
     }
 

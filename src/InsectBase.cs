@@ -310,6 +310,8 @@ public class InsectBase : InputListener, IPositionProvider
 		if (clip == null)
 		{
 			source.Stop();
+			source.clip = null;
+			return;
 		}
 		
 		source.clip = clip;
@@ -468,7 +470,7 @@ public class InsectBase : InputListener, IPositionProvider
 			iTween.ValueTo(gameObject, iTween.Hash(
 				"from", 0.5,
 				"to", SlapSizeFactor,
-				"time", SlapFadeTime,
+				"time", SlapBangTime,
 				"onupdate", "SlapBangOnUpdate",
 				"oncomplete","SlapBangOnComplete",
 				"easetype", SlapBangEase));
@@ -585,6 +587,16 @@ public class InsectBase : InputListener, IPositionProvider
 		{
 		}
 	}	
+
+	// Destroy drops the pending sound callbacks, so the sounds this insect still counts are
+	// released here; otherwise the shared caps would keep later insects silent.
+	void OnDestroy()
+	{
+		if (IsInvoking("FlySoundComplete"))
+			totalFlySounds--;
+		if (IsInvoking("AttackSoundComplete"))
+			totalAttackSounds--;
+	}
 
 	void AttackOnUpdatePX(float value)
 	{

@@ -21,8 +21,9 @@ public static class MonkeyStateHelper
 {
 	public static MonkeyState Next(this MonkeyState @this)
 	{
-		// Dead wraps round to Idle; every other state moves to the next value of the enum.
-		if (@this == MonkeyState.Dead)
+		// Dead and Scared, the last values, wrap round to Idle; every other state moves to the next
+		// value of the enum.
+		if (@this == MonkeyState.Dead || @this == MonkeyState.Scared)
 			return MonkeyState.Idle;
 
 		return @this + 1;
@@ -130,6 +131,7 @@ public class Monkey : InputListener
 	void CheckForNonDefaultPlay()
 	{	
 		lastBored += Time.deltaTime;
+		lastSwat += Time.deltaTime;
 		if (State == MonkeyState.Dead)
 			return;
 

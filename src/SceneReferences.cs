@@ -317,7 +317,10 @@ public class SceneReferences : MonoBehaviour
 
 			setImageBackgroundSize (1f - oneScale);
 
-			AdMobAndroid.createBanner (AdMobAndroidAd.smartBanner, AdMobAdPlacement.BottomCenter);
+			if (!isAdShowing) {
+				AdMobAndroid.createBanner (AdMobAndroidAd.smartBanner, AdMobAdPlacement.BottomCenter);
+			}
+			AdMobAndroidManager.receivedAdEvent -= OnAdShown;
 			AdMobAndroidManager.receivedAdEvent += OnAdShown;
 			isAdShowing = true;
 		}
@@ -417,7 +420,7 @@ public class SceneReferences : MonoBehaviour
     {
 
 		if (Settings.AutoSplat) {
-			if (autoSplatCounter++ % 100 == 0) {
+			if (++autoSplatCounter % 100 == 0) {
 				autoSplatCounter = 0;
 				SplatAllMosquitos ();
 			}
@@ -970,7 +973,7 @@ public class SceneReferences : MonoBehaviour
             {
                 case 0:
                     mosquito.Type = MosquitoType.Exploder;
-                    difficulty -= -1;
+                    difficulty -= 1;
                     break;
                 default:
                     mosquito.Type = MosquitoType.Basic;

@@ -216,6 +216,11 @@ namespace UnityEngine
             invokes.Add(new PendingInvoke { Owner = owner, Method = method, At = time + delay });
         }
 
+        internal static bool IsInvoking(MonoBehaviour owner, string method)
+        {
+            return invokes.Any(i => i.Owner == owner && i.Method == method);
+        }
+
         internal static void Destroy(Object obj)
         {
             if (!ReferenceEquals(obj, null) && !obj.destroyed && !toDestroy.Contains(obj))

@@ -305,6 +305,11 @@ namespace UnityEngine
         {
             Player.Invoke(this, methodName, time);
         }
+
+        public bool IsInvoking(string methodName)
+        {
+            return Player.IsInvoking(this, methodName);
+        }
     }
 
     public class Transform : Component, IEnumerable

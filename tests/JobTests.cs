@@ -90,7 +90,7 @@ public class JobTests
         Assert.Equal(2, formation.Select(l => l.Substring(l.IndexOf("at (") + 4).Split(',')[0]).Distinct().Count());
         Assert.True(Host.Has(shows[1], "Health:"));
         Assert.False(Host.Has(shows[1], "Health:", "size 200x20"));
-        Assert.Contains(shows[2], l => l.Contains(" (#") && l.Contains("alpha") && !l.Contains("[tap]"));
+        Assert.Contains(shows[2], l => l.Contains(" (#") && l.Contains("size 80x80 alpha") && !l.Contains("[tap]"));
     }
 
     [Fact]
@@ -119,7 +119,8 @@ public class JobTests
     {
         string output = Host.Run(Host.NewPrefs(), Script(ToFirstStage, "tap Resume", "wait 0.5",
             "tap Pause", "tap Basic", "show", "tap Resume", "wait 1", "key escape", "show", "tap How To Play", "wait 1",
-            "pause", "show", "resume", "tap Restart", "wait 1", "show", "tap Pause", "tap Menu", "wait 1", "show"));
+            "pause", "show", "resume", "tap Restart", "wait 1", "show", "tap Pause", "tap Restart", "wait 3", "show",
+            "tap Pause", "tap Menu", "wait 1", "show"));
         List<string[]> shows = Host.Shows(output);
         for (int i = 0; i < 3; i++)
         {
@@ -130,7 +131,8 @@ public class JobTests
         Assert.Contains("Analytics NoWinNoLossRemainingCount level=0 stage=0", output);
         Assert.False(Host.Has(shows[3], "Overlay Message"));
         Assert.True(Host.Has(shows[3], "The Monkey"));
-        Assert.True(Host.Has(shows[4], "Stage Menu Title"));
+        Assert.True(Host.Has(shows[4], "Basic (#", "plays Mosquito Buzz"));
+        Assert.True(Host.Has(shows[5], "Stage Menu Title"));
     }
 
     [Fact]

@@ -90,6 +90,23 @@ public class PlayTests
     }
 
     [Fact]
+    public void ABittenMonkeyBelowTheSwatHealthSwats()
+    {
+        SceneReferences scene = StartStage(0);
+        Monkey monkey = scene.getMonkey();
+        monkey.Bite();
+        bool swatted = false;
+        for (int i = 0; i < 13 / Player.FrameTime && !swatted; i++)
+        {
+            monkey.Health = 45;
+            Player.Step();
+            swatted = monkey.State == MonkeyState.Swat;
+        }
+        Assert.True(swatted);
+        StopStage(scene);
+    }
+
+    [Fact]
     public void TappingTheMonkeyMovesItToTheNextMood()
     {
         SceneReferences scene = StartStage(0);

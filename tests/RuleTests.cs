@@ -295,8 +295,37 @@ public class RuleTests : System.IDisposable
         early.GlobalOverride = new MosquitoOverride { Enabled = true, SpeedMultiplier = 3f };
         InsectBase single = Create(early)[0];
         Assert.Equal(new[] { 300, 3000 }, new[] { Speed(single).MinimumValue, Speed(single).MaximumValue });
+        // The wave's provider copies the first insect's ranges and narrows only its copy.
+        WaveDefinition led = NewWave(MosquitoType.Basic);
+        InsectBase first = Create(led)[0];
+        led.AddMosquitoOverride(new MosquitoOverride { Enabled = true, SpeedMultiplier = 2f });
+        Assert.Equal(new[] { 100, 1000 }, new[] { Speed(first).MinimumValue, Speed(first).MaximumValue });
+        IntRandomizedValue waveSpeed = led.GetComponent<DefaultFlyBehaviourProvider>().SpeedRange;
+        Assert.Equal(new[] { 400, 500 }, new[] { waveSpeed.MinimumValue, waveSpeed.MaximumValue });
         IntRandomizedValue template = Scene.Get().Mosquitos[0].GetComponent<DefaultFlyBehaviourProvider>().SpeedRange;
         Assert.Equal(new[] { 50, 500 }, new[] { template.MinimumValue, template.MaximumValue });
+    }
+
+    [Fact]
+    public void WaveFollowers_ReadTheLeaderWithoutSteppingIt()
+    {
+        WaveDefinition wave = NewWave(MosquitoType.Basic, MosquitoType.Basic);
+        InsectBase[] insects = Create(wave);
+        var leader = wave.GetComponent<DefaultFlyBehaviourProvider>();
+        Vector2 spawn = leader.Position, speed = leader.Speed;
+        Vector2[] followers = insects.Select(i => i.FlyBehaviourProvider.Position).ToArray();
+        Assert.Equal(speed, leader.Speed);
+    }
+
+    [Fact]
+    public void TheTopScreenHoldsOnlyWhatIsUnderItsRoot()
+    {
+        GameObject monkey = Scene.Get().getMonkey().gameObject;
+        GameScreen screen = Assets._Scripts.Infrastructure.Screen.ScreenManager.Instance.TopScreen;
+        Assert.True(screen.Contains(monkey));
+        var elsewhere = new GameObject("Elsewhere");
+        created.Add(elsewhere);
+        Assert.False(screen.Contains(elsewhere));
     }
 
     [Fact]
