@@ -97,9 +97,6 @@ public class DefaultFlyBehaviourProvider : MonoBehaviour, IFlyBehaviourProvider 
         mosquito.RestartAttack();
         mosquito.FeedTime.Multiply(@override.FeedTimeMultiplier);
         mosquito.HealthPercent = (int)(mosquito.HealthPercent * @override.HealthPercentMultiplier);
-
-        float expectedDestroyTimeFactor = 1 / (@override.SpeedMultiplier < 0.000001f ? 0.001f : @override.SpeedMultiplier);
-        expectedDestroyTimeFactor = Mathf.Min(expectedDestroyTimeFactor, 10);
     }
 
     public void ApplyWaveConstraints()
@@ -180,7 +177,7 @@ public class DefaultFlyBehaviourProvider : MonoBehaviour, IFlyBehaviourProvider 
 
                 float x = 0, y = 0, sideId = Random.Range(0, 4);
 
-                switch (((int) sideId))
+                switch ((int)sideId)
                 {
                     case 0:
                         //left
@@ -345,10 +342,7 @@ public class DefaultFlyBehaviourProvider : MonoBehaviour, IFlyBehaviourProvider 
         }
 
         // Tilt leans against horizontal motion, e.g. speed.x 800 gives -20, clamped to +/-35.
-        var rotationFactor = -speed.x / 40;
-
-        currentRotation = rotationFactor;
-        currentRotation = Mathf.Clamp(currentRotation,-35,35);
+        currentRotation = Mathf.Clamp(-speed.x / 40,-35,35);
 
         insect.Sprite.rotation = currentRotation;
     }

@@ -29,9 +29,8 @@ public class ExploderMosquito : MosquitoBase
 	protected override void Feed()
 	{
 		monkey.Bite();
-		var easy = SceneReferences.Instance.Settings.isKidsMode;
-		float magic = easy ? 0.5f : 1.0f;
-		monkey.Health -= HealthPercent * magic;
+		float kidsModeMultiplier = SceneReferences.Instance.Settings.isKidsMode ? 0.5f : 1.0f;
+		monkey.Health -= HealthPercent * kidsModeMultiplier;
 		Slap();
 	}
 
@@ -52,7 +51,7 @@ public class ExploderMosquito : MosquitoBase
 			if (insectBase.State == InsectState.Splat || insectBase.IsDisposed || insectBase is FriendlyBase)
 				continue;
 
-			var sqrd = (Vector2.SqrMagnitude(Sprite.position - insectBase.Sprite.position));
+			var sqrd = Vector2.SqrMagnitude(Sprite.position - insectBase.Sprite.position);
 			if (sqrd < sqrRadius)
 			{
 				float delay = ExplodedDelay.Random();

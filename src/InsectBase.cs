@@ -30,8 +30,7 @@ public class InsectBase : InputListener, IPositionProvider
 	bool isDisposed = false;
 	
 	public float SlapSizeFactor = 1.2f;
-	public float SlapFadeTime = 2.5f
-		;
+	public float SlapFadeTime = 2.5f;
 	public iTween.EaseType SlapFadeEase = iTween.EaseType.easeInOutQuart;
 	public float SlapBangTime = 0.4f;
 	public iTween.EaseType SlapBangEase = iTween.EaseType.easeOutElastic;
@@ -108,7 +107,7 @@ public class InsectBase : InputListener, IPositionProvider
 		splatRotation = UnityEngine.Random.Range(0f, 360f);
 		splatRotationSpeed = UnityEngine.Random.Range(100f, 1000f);
 		State = InsectState.Flying;
-		monkey = SceneReferences.Instance.Monkey.GetComponent<Monkey>() as Monkey;
+		monkey = SceneReferences.Instance.Monkey.GetComponent<Monkey>();
 
 		if (Z_Test_StayStill)
 			return;
@@ -258,13 +257,13 @@ public class InsectBase : InputListener, IPositionProvider
 		ulong delay = 0;
 		switch (state)
 		{
-			case (InsectState.Splat):
+			case InsectState.Splat:
 				clip = SlapSound;
 				loop = false;
 				volume = 0.35f;
 				break;
 
-			case (InsectState.Feed):
+			case InsectState.Feed:
 				clip = AttackSound;
 				loop = !(this is ExploderMosquito);
 				volume = 0.45f;

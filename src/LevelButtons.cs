@@ -32,7 +32,7 @@ public class LevelButtons : MonoBehaviour
 		foreach (LevelButtonHolder holder in LevelButtonHolders) {
 			LevelStatistics stats = SceneReferences.Instance.Settings.GameStatsCombined.LevelStatistics [levelIndex];
 			holder.AchivementTextMesh.text = stats.Win.Stars == 0 ? string.Empty : string.Format ("= {0}", stats.Win.Stars);
-			holder.AchivementStar.active = stats.Win.Stars == 0 ? false : true;
+			holder.AchivementStar.active = stats.Win.Stars != 0;
 			holder.Button.Context = levelIndex;
 		
 			bool isUnlocked = levelIndex <= SceneReferences.Instance.Settings.GameStatsCombined.UnlockLevelIndex || SceneReferences.Instance.Settings.EnableAllStages;

@@ -16,9 +16,7 @@ public class LinkButton : MonoBehaviour, IActionListener
 
 	public void Action ()
 	{
-		string marketURI = string.Empty;
-		
-		marketURI = string.Format ("market://details?id={0}", ApplicationName);
+		string marketURI = string.Format ("market://details?id={0}", ApplicationName);
 		
 		Application.OpenURL (marketURI);
 	}

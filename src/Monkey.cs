@@ -274,8 +274,8 @@ public class Monkey : InputListener
 		if (explosionThrottle % 100 == 0)
 		{
 			bool bigExplosion = mosquito is DrunkMosquito;
-			DisArmSplat sw = bigExplosion ? ((GameObject)GameObject.Instantiate(SceneReferences.Instance.MediumExplosion.gameObject)).GetComponent<DisArmSplat>() as DisArmSplat :
-			 	 ((GameObject)GameObject.Instantiate(SceneReferences.Instance.SmallExplosion.gameObject)).GetComponent<DisArmSplat>() as DisArmSplat;			
+			DisArmSplat sw = bigExplosion ? ((GameObject)GameObject.Instantiate(SceneReferences.Instance.MediumExplosion.gameObject)).GetComponent<DisArmSplat>() :
+			 	 ((GameObject)GameObject.Instantiate(SceneReferences.Instance.SmallExplosion.gameObject)).GetComponent<DisArmSplat>();			
 
 			sw.init();			
 			sw.setDoRotation(false);
@@ -424,7 +424,7 @@ public class Monkey : InputListener
 		GameScreen gameScreen = Singleton<Assets._Scripts.Infrastructure.Screen.ScreenManager>.Instance.TopScreen;
 		Ray ray = gameScreen.Camera.ScreenPointToRay(fingerPos);
 
-		if (TestHit((Vector2)ray.origin))
+		if (TestHit(ray.origin))
 		{
 			State = State.Next();
 		}
@@ -452,7 +452,7 @@ public class Monkey : InputListener
 		Transform active = SceneReferences.Instance.MosquitoContainer.transform;
 		foreach (Transform t in active)
 		{
-			MosquitoBase mb = t.GetComponent<MosquitoBase>() as MosquitoBase;
+			MosquitoBase mb = t.GetComponent<MosquitoBase>();
 			if (mb == null)
 				continue;
 

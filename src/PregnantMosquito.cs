@@ -44,7 +44,7 @@ public class PregnantMosquito : MosquitoBase
     void InstantiateBabies()
     {
         int count = BabyCount.Random();
-        Vector2[] startingPositions = GetCirclePositions(base.Sprite.position, BabyExplosionRadius.Random(), count);
+        Vector2[] startingPositions = GetCirclePositions(Sprite.position, BabyExplosionRadius.Random(), count);
         for (int i = 0; i < count;i++)
         {
             var baby = ((GameObject)GameObject.Instantiate(SceneReferences.Instance.Mosquitos[(int)MosquitoType.Baby].gameObject)).GetComponent<InsectBase>();

@@ -199,7 +199,7 @@ public class SceneReferences : MonoBehaviour
 
 
 			// Titan uses Godzilla, Osmo uses everything else
-			if (((UnityEngine.Object) texture).name.StartsWith("Godzilla_")) {
+			if (texture.name.StartsWith("Godzilla_")) {
 				titanSize += totalBytes;
 			} else {
 				osmoSize += totalBytes;
@@ -236,7 +236,7 @@ public class SceneReferences : MonoBehaviour
 	}
 
     private float p2b(long pixels) {
-        return (float) (pixels / 1024.0f / 1024.0f);
+        return pixels / 1024.0f / 1024.0f;
     }
 
     public void PrepareAndStartStage(int levelIndex, int stageIngex, bool isCareerMode = true)
@@ -262,11 +262,9 @@ public class SceneReferences : MonoBehaviour
         this.HealthBar.transform.position = new Vector2(backgroundOffset, this.HealthBar.transform.position.y);
         this.HealthBar.Percent = 100;
 
-		bool pauseButtonActive = false;
-		pauseButtonActive = true;
 		float pauseButtonOffset = -MetricProvider.GamePlaySize.x+100;
 		PauseButton.gameObject.transform.position = new Vector3(pauseButtonOffset,PauseButton.gameObject.transform.position.y,PauseButton.gameObject.transform.position.z);
-		PauseButton.gameObject.SetActiveRecursively(pauseButtonActive);
+		PauseButton.gameObject.SetActiveRecursively(true);
 
         this.Timer.gameObject.SetActiveRecursively(true);
 		this.Timer.transform.position = new Vector3(rightBackgroundOffset,this.Timer.transform.position.y,this.Timer.transform.position.z);
@@ -380,17 +378,16 @@ public class SceneReferences : MonoBehaviour
 			
 			Texture newTexture = Background.image;
 
-			bool fallback = false;
 			try {
 				newTexture = (Texture) Resources.Load(Levels[index].BackgroundName, typeof(Texture));
-			} catch (Exception e) {
+			} catch (Exception) {
 
 			}
 
 			Background.image = newTexture;
 
 			if (shouldShowAd()) {
-				setImageBackgroundSize(1f - guessAdSize / (float) Screen.height);
+				setImageBackgroundSize(1f - guessAdSize / Screen.height);
 			} else {
 				setImageBackgroundSize(1f);
 			}
@@ -436,7 +433,7 @@ public class SceneReferences : MonoBehaviour
             tryPause();
 
         }
-        string msg = string.Format("L:{0} S: {1} W:{2}/{6} D?:{4} S:{5} H:{3:000.000}", currentLevelIndex, currentStageIndex, currentWaveIndex, monkey.Health, monkey.IsDead, stageState,(totalWaveCount));
+        string msg = string.Format("L:{0} S: {1} W:{2}/{6} D?:{4} S:{5} H:{3:000.000}", currentLevelIndex, currentStageIndex, currentWaveIndex, monkey.Health, monkey.IsDead, stageState, totalWaveCount);
         Z_DebugMessage.text = msg;
         Z_DebugMessage.renderer.enabled = false;
 
@@ -755,7 +752,7 @@ public class SceneReferences : MonoBehaviour
         do
         {
             if (GetActiveMosquitoCount() == 0) {
-				WaveDefinition waveDescription = createWaveByIndex (i++);
+				createWaveByIndex (i++);
             }
             yield return new WaitForSeconds(1.0f);
             done = stageState != StageState.Running;

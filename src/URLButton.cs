@@ -18,8 +18,7 @@ public class URLButton : MonoBehaviour, IActionListener {
 	/// Opens the URL exactly as set in the inspector.
 	/// </summary>
 	public void Action() {
-		string url = URL;
-		Application.OpenURL(url);
+		Application.OpenURL(URL);
 	}
 	
 	public void Action (object context) {

@@ -30,7 +30,7 @@ namespace Assets._Scripts.Infrastructure.Screen
 
             GameScreens = new Stack<GameScreen>();
             // Aspect is read once here, so later changes to the window size are not picked up.
-            Aspect = (float) UnityEngine.Screen.width/(float) UnityEngine.Screen.height;
+            Aspect = (float) UnityEngine.Screen.width/UnityEngine.Screen.height;
         }
 
         public void TransformX(Transform t)
