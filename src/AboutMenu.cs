@@ -60,7 +60,7 @@ public class AboutMenu : MenuBase, IActionListener
 		gameObject.SetActiveRecursively (true);
 		
 		// Back button Div
-		float bsx = -Background.size.x * 0.5f + backButton.sprite.size.x;
-		backButton.transform.position = new Vector3 (bsx, backButton.transform.position.y, backButton.transform.position.z);
+		float backX = -Background.size.x * 0.5f + backButton.sprite.size.x;
+		backButton.transform.position = new Vector3 (backX, backButton.transform.position.y, backButton.transform.position.z);
 	}
 }

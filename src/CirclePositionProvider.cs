@@ -12,18 +12,18 @@ public class CirclePositionProvider : PositionProvider
     /// </summary>
     public override Vector2 GetPosition(int index)
     {
-        int tCount = Count;
+        int ringCount = Count;
         if (Center)
         {
             if (index == Count - 1)
             {
                 return new Vector2(0,0);
             }
-            tCount--;
+            ringCount--;
         }
-        var angle = 2*Mathf.PI / tCount * index;
-        // Integer division: index 0..tCount-1 gives shift 1, the next tCount give 2.
-        var shift = index / tCount + 1;
+        var angle = 2*Mathf.PI / ringCount * index;
+        // Integer division: index 0..ringCount-1 gives shift 1, the next ringCount give 2.
+        var shift = index / ringCount + 1;
         return new Vector2(Mathf.Sin(angle),Mathf.Cos(angle)) * Radius * shift;
     }
 

@@ -257,7 +257,7 @@ public class DefaultFlyBehaviourProvider : MonoBehaviour, IFlyBehaviourProvider 
 
     void FixDirection()
     {
-        if (insect != null && insect.ExitCanditate)
+        if (insect != null && insect.ExitCandidate)
         {
             return;
         }
@@ -383,7 +383,7 @@ public class DefaultFlyBehaviourProvider : MonoBehaviour, IFlyBehaviourProvider 
     {
         // Exiting insects are pushed outward at a third of their speed and disposed 200 units past
         // the edge.
-        if (insect != null && insect.ExitCanditate)
+        if (insect != null && insect.ExitCandidate)
         {
 			if(positionProvider.Position.x >= maxX - FlyAreaBorder.x && speed.x < 0 || positionProvider.Position.x < -maxX + FlyAreaBorder.x && speed.x > 0)
 			{

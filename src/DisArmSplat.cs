@@ -7,7 +7,7 @@ public class DisArmSplat : SpriteBehaviour {
 		base.Awake();
 	}
 
-	private Vector2 orignalSize;
+	private Vector2 originalSize;
 	
 	private bool isDisposed = false;
 	
@@ -47,7 +47,7 @@ public class DisArmSplat : SpriteBehaviour {
 		float fadeTime = 0.5f;
 		float disappearTime = 1f;
 		
-		orignalSize = Sprite.size;
+		originalSize = Sprite.size;
 		
 		AudioManager.Play(audio, AudioType.SlapSound);
 		
@@ -82,11 +82,11 @@ public class DisArmSplat : SpriteBehaviour {
 	}	
 	
 	protected virtual void SlapBangOnUpdate(float value) {
-		Sprite.size = orignalSize * value;		
+		Sprite.size = originalSize * value;		
 	}
 	
 	protected virtual void SlapBangOnComplete() {
-		Sprite.size = orignalSize;
+		Sprite.size = originalSize;
 	}	
 	
 

@@ -51,8 +51,8 @@ public class ExploderMosquito : MosquitoBase
 			if (insectBase.State == InsectState.Splat || insectBase.IsDisposed || insectBase is FriendlyBase)
 				continue;
 
-			var sqrd = Vector2.SqrMagnitude(Sprite.position - insectBase.Sprite.position);
-			if (sqrd < sqrRadius)
+			var sqrDistance = Vector2.SqrMagnitude(Sprite.position - insectBase.Sprite.position);
+			if (sqrDistance < sqrRadius)
 			{
 				float delay = ExplodedDelay.Random();
 				// A zero delay slaps at once; a positive one waits through a pausable coroutine,

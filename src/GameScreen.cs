@@ -39,13 +39,13 @@ public class GameScreen
             object[] attributes = gameScreen.GetCustomAttributes(typeof(GameScreenMetaAttribute), false);
             if (attributes.Length > 0)
             {
-                var gsmetaAttribute = (GameScreenMetaAttribute)attributes[0];
+                var metaAttribute = (GameScreenMetaAttribute)attributes[0];
                 // An empty or missing LevelName in the attribute falls back to the property name,
                 // so the scene must be named after the property.
-                if (!string.IsNullOrEmpty(gsmetaAttribute.LevelName))
-                    levelName = gsmetaAttribute.LevelName;
-                isOverlay = gsmetaAttribute.IsOverlay;
-                isTest = gsmetaAttribute.IsTest;
+                if (!string.IsNullOrEmpty(metaAttribute.LevelName))
+                    levelName = metaAttribute.LevelName;
+                isOverlay = metaAttribute.IsOverlay;
+                isTest = metaAttribute.IsTest;
             }
 
             gameScreen.SetValue(null, new GameScreen { Id = gameScreenCount++, LevelName = levelName, IsOverlay = isOverlay, IsLoaded = false, IsVisible = false, IsTest = isTest }, null);
@@ -159,9 +159,9 @@ public class GameScreen
 
     public static GameScreen Get(string name)
     {
-        var psi = typeof(GameScreen).GetProperty(name, BindingFlags.Public | BindingFlags.Static | BindingFlags.IgnoreCase);
-        if(psi == null) return null;
-        return (psi.GetValue(null, null) as GameScreen);
+        var property = typeof(GameScreen).GetProperty(name, BindingFlags.Public | BindingFlags.Static | BindingFlags.IgnoreCase);
+        if(property == null) return null;
+        return (property.GetValue(null, null) as GameScreen);
     }
 
     /// <summary>
@@ -176,8 +176,8 @@ public class GameScreen
     public bool Contains(GameObject gameObject)
     {
         var result = false;
-        var pattern = gameObject.transform;
-        LevelRoot.DoRecursively<Transform>(t => result |= (t == pattern));
+        var target = gameObject.transform;
+        LevelRoot.DoRecursively<Transform>(t => result |= (t == target));
         return result;
     }
 

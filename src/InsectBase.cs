@@ -34,7 +34,7 @@ public class InsectBase : InputListener, IPositionProvider
 	public iTween.EaseType SlapFadeEase = iTween.EaseType.easeInOutQuart;
 	public float SlapBangTime = 0.4f;
 	public iTween.EaseType SlapBangEase = iTween.EaseType.easeOutElastic;
-	Vector2 orignalSize = Vector2.zero;
+	Vector2 originalSize = Vector2.zero;
 	public FloatRandomizedValue ExitTime = new FloatRandomizedValue(8.0f, 16.0f);
 	protected bool isDemo = false;
 	protected bool isInWave= true;
@@ -144,7 +144,7 @@ public class InsectBase : InputListener, IPositionProvider
 	
 	}
 
-	public virtual bool ExitCanditate
+	public virtual bool ExitCandidate
 	{
 		get 
 		{
@@ -221,7 +221,7 @@ public class InsectBase : InputListener, IPositionProvider
 		// Leaving Splat puts back the size saved before the bang scaling.
 		if (State == InsectState.Splat)
 		{
-			Sprite.size = orignalSize;
+			Sprite.size = originalSize;
 		}
 
 		iTween.Stop(gameObject);
@@ -240,7 +240,7 @@ public class InsectBase : InputListener, IPositionProvider
 		{
 			iTween.Stop(gameObject);
 			sprite.alpha = 0.0f;
-			Sprite.size = orignalSize;
+			Sprite.size = originalSize;
 			SlapFadeOnComplete();
 		}
 	}
@@ -463,7 +463,7 @@ public class InsectBase : InputListener, IPositionProvider
 		lifeCount--;
 		State = InsectState.Splat;
 
-		orignalSize = Sprite.size;
+		originalSize = Sprite.size;
 		if (SlapBangTime > 0)
 		{
 			iTween.ValueTo(gameObject, iTween.Hash(
@@ -512,7 +512,7 @@ public class InsectBase : InputListener, IPositionProvider
 
 	protected virtual void SlapFadeOnComplete()
 	{
-		sprite.size = orignalSize;
+		sprite.size = originalSize;
 		lock (this)
 		{
 			isFadeComplete = true;
@@ -562,12 +562,12 @@ public class InsectBase : InputListener, IPositionProvider
 
 	protected virtual void SlapBangOnUpdate(float value)
 	{
-		sprite.size = orignalSize * value;
+		sprite.size = originalSize * value;
 	}
 
 	protected virtual void SlapBangOnComplete()
 	{
-		Sprite.size = orignalSize;
+		Sprite.size = originalSize;
 	}
 
 	public virtual void Dispose()

@@ -28,11 +28,11 @@ public class LevelMenu : MenuBase, IActionListener
 		base.Start ();
 		AudioManager.PlayMusic (this.Music, true);
 		
-		float restX = MetricProvider.GamePlaySize.x - 150f;
-		this.rateButton.transform.position = new Vector3 (restX, this.rateButton.transform.position.y, rateButton.transform.position.z);
+		float rateX = MetricProvider.GamePlaySize.x - 150f;
+		this.rateButton.transform.position = new Vector3 (rateX, this.rateButton.transform.position.y, rateButton.transform.position.z);
 		
-		float ubX = -MetricProvider.GamePlaySize.x + 150f;
-		this.unlockButton.transform.position = new Vector3 (ubX, unlockButton.transform.position.y, unlockButton.transform.position.z);
+		float unlockX = -MetricProvider.GamePlaySize.x + 150f;
+		this.unlockButton.transform.position = new Vector3 (unlockX, unlockButton.transform.position.y, unlockButton.transform.position.z);
 	}
 
 	protected void Update ()
@@ -53,10 +53,10 @@ public class LevelMenu : MenuBase, IActionListener
 		if (context != null && (int)context == 777) {
 			SceneReferences.Instance.Overlay.Show (this.unlockOverlayClose, OverlayType.Unlock);
 		} else {
-			StageMenu ss = SceneReferences.Instance.StageMenu;
-			ss.CurrentLevelIndex = (int)context;
+			StageMenu stageMenu = SceneReferences.Instance.StageMenu;
+			stageMenu.CurrentLevelIndex = (int)context;
 
-			ss.Show (null);
+			stageMenu.Show (null);
 			this.Hide ();
 		}
 	}
@@ -79,18 +79,18 @@ public class LevelMenu : MenuBase, IActionListener
 		LevelButtons.Refresh ();
 		
 		// Back button
-		float bsx = -MetricProvider.GamePlaySize.x + backButton.sprite.size.x;
-		backButton.transform.position = new Vector3 (bsx, backButton.transform.position.y, backButton.transform.position.z);
+		float backX = -MetricProvider.GamePlaySize.x + backButton.sprite.size.x;
+		backButton.transform.position = new Vector3 (backX, backButton.transform.position.y, backButton.transform.position.z);
 		
-		float restX = MetricProvider.GamePlaySize.x - 150f;
-		this.rateButton.transform.position = new Vector3 (restX, this.rateButton.transform.position.y, rateButton.transform.position.z);
+		float rateX = MetricProvider.GamePlaySize.x - 150f;
+		this.rateButton.transform.position = new Vector3 (rateX, this.rateButton.transform.position.y, rateButton.transform.position.z);
 		
 		
 		// Music is placed 100 units in from the right edge and Sound 125 units further left.
-		float msx = MetricProvider.GamePlaySize.x - 100f;
-		MusicButton.transform.position = new Vector3 (msx, MusicButton.transform.position.y, MusicButton.transform.position.z);
-		msx -= 125f;
-		SoundButton.transform.position = new Vector3 (msx, SoundButton.transform.position.y, SoundButton.transform.position.z);
+		float audioX = MetricProvider.GamePlaySize.x - 100f;
+		MusicButton.transform.position = new Vector3 (audioX, MusicButton.transform.position.y, MusicButton.transform.position.z);
+		audioX -= 125f;
+		SoundButton.transform.position = new Vector3 (audioX, SoundButton.transform.position.y, SoundButton.transform.position.z);
 		
 		this.updateShowPending ();
 		this.delayedErrorCheck ();

@@ -274,20 +274,20 @@ public class Monkey : InputListener
 		if (explosionThrottle % 100 == 0)
 		{
 			bool bigExplosion = mosquito is DrunkMosquito;
-			DisArmSplat sw = bigExplosion ? ((GameObject)GameObject.Instantiate(SceneReferences.Instance.MediumExplosion.gameObject)).GetComponent<DisArmSplat>() :
+			DisArmSplat explosion = bigExplosion ? ((GameObject)GameObject.Instantiate(SceneReferences.Instance.MediumExplosion.gameObject)).GetComponent<DisArmSplat>() :
 			 	 ((GameObject)GameObject.Instantiate(SceneReferences.Instance.SmallExplosion.gameObject)).GetComponent<DisArmSplat>();			
 
-			sw.init();			
-			sw.setDoRotation(false);
+			explosion.init();			
+			explosion.setDoRotation(false);
 			// The spawn region spans 40% of the play width around the centre and 65% of the height
 			// above and below it.
-			sw.setRandomRegion(new Rect(-MetricProvider.GamePlaySize.x * 0.2f, -MetricProvider.GamePlaySize.y * 0.65f, MetricProvider.GamePlaySize.x * 0.4f, (MetricProvider.GamePlaySize.y * 0.65f) * 2));
-			sw.transform.parent = SceneReferences.Instance.DisArmSplatContainer.transform;
-			sw.name = this.name + "***  E X P L O S I O N";
-			sw.Mosquito = mosquito;
-			sw.Sprite.position = transform.position;
-			sw.audio.loop = false;
-			sw.gameObject.active = true;
+			explosion.setRandomRegion(new Rect(-MetricProvider.GamePlaySize.x * 0.2f, -MetricProvider.GamePlaySize.y * 0.65f, MetricProvider.GamePlaySize.x * 0.4f, (MetricProvider.GamePlaySize.y * 0.65f) * 2));
+			explosion.transform.parent = SceneReferences.Instance.DisArmSplatContainer.transform;
+			explosion.name = this.name + "***  E X P L O S I O N";
+			explosion.Mosquito = mosquito;
+			explosion.Sprite.position = transform.position;
+			explosion.audio.loop = false;
+			explosion.gameObject.active = true;
 		}
 
 		explosionThrottle++;
@@ -331,7 +331,7 @@ public class Monkey : InputListener
 		Texture imageForSize;
 		OTAnimation animation = null;
 		float monkeyWidthPerSec = 0.6574627f;
-		float cd = 0.0f;
+		float shiftX = 0.0f;
 		bool anyAnim = booleanRandom.Random() == 0;
 		switch (state)
 		{
@@ -373,17 +373,17 @@ public class Monkey : InputListener
 				break;
 		}
 
-		float MonkeyHeight = 800.0f;
-		float monkeyWidth = monkeyWidthPerSec * MonkeyHeight;
+		float monkeyHeight = 800.0f;
+		float monkeyWidth = monkeyWidthPerSec * monkeyHeight;
 		// The sprite moves a third of the width beyond 526; for the default ratio the width is
 		// about 526 and the shift near 0, while Dead gives about 1173 wide and a shift near 216.
-		cd = (monkeyWidth - 526.0f) / 3.0f;
+		shiftX = (monkeyWidth - 526.0f) / 3.0f;
 
 		sprite.animation = animation;
-		nextLocalScale = new Vector3(monkeyWidth, MonkeyHeight, 1);
+		nextLocalScale = new Vector3(monkeyWidth, monkeyHeight, 1);
 		// The new scale and position are only stored here; OnAnimationFrame applies them so they
 		// change together with the first new frame.
-		nextLocalPosition = new Vector3(initialSpriteTransform.x + cd, initialSpriteTransform.y);
+		nextLocalPosition = new Vector3(initialSpriteTransform.x + shiftX, initialSpriteTransform.y);
 		sprite.image = imageForSize;
 		sprite.Play();
 	}
@@ -449,21 +449,21 @@ public class Monkey : InputListener
 
 	void StopAllAttacksAndFeeds()
 	{
-		Transform active = SceneReferences.Instance.MosquitoContainer.transform;
-		foreach (Transform t in active)
+		Transform container = SceneReferences.Instance.MosquitoContainer.transform;
+		foreach (Transform t in container)
 		{
-			MosquitoBase mb = t.GetComponent<MosquitoBase>();
-			if (mb == null)
+			MosquitoBase mosquito = t.GetComponent<MosquitoBase>();
+			if (mosquito == null)
 				continue;
 
-			if (mb.State == InsectState.Attack)
+			if (mosquito.State == InsectState.Attack)
 			{
-				mb.State = InsectState.Flying;
+				mosquito.State = InsectState.Flying;
 			}
 
-			if (mb.State == InsectState.Feed)
+			if (mosquito.State == InsectState.Feed)
 			{
-				mb.State = InsectState.Full;
+				mosquito.State = InsectState.Full;
 			}
 		}
 	}

@@ -65,7 +65,7 @@ public class PregnantMosquito : MosquitoBase
     /// Evenly spaced points on a circle starting at the top; count 3 gives angles 0, 120 and 240
     /// degrees. A count of zero returns an empty array.
     /// </summary>
-    public Vector2[] GetCirclePositions(Vector2 origo, float radius, int count)
+    public Vector2[] GetCirclePositions(Vector2 origin, float radius, int count)
     {
         var result = new Vector2[count];
 
@@ -74,7 +74,7 @@ public class PregnantMosquito : MosquitoBase
 
         for (int i = 0; i < result.Length; i++)
         {
-            result[i] = origo + new Vector2(Mathf.Sin(start), Mathf.Cos(start)) * radius;
+            result[i] = origin + new Vector2(Mathf.Sin(start), Mathf.Cos(start)) * radius;
 
             start += increment;
         }

@@ -230,36 +230,36 @@ public class SceneReferences : MonoBehaviour
 		Debug.Log ("Textures  8-bit: " + count8 + "  pixels: " + pixels8);
 		Debug.Log ("Textures 16-bit: " + count16 + "  pixels: " + pixels16);
 		Debug.Log ("Textures 32-bit: " + count32 + "  pixels: " + pixels32);
-		Debug.Log ("Total Size: " + p2b(totalSize) + " Mb");
-		Debug.Log ("Mipmap Size: " + p2b(mipmapSize) + " Mb");
-		Debug.Log ("Titan Size: " + p2b(titanSize) + " Mb");
+		Debug.Log ("Total Size: " + toMegabytes(totalSize) + " Mb");
+		Debug.Log ("Mipmap Size: " + toMegabytes(mipmapSize) + " Mb");
+		Debug.Log ("Titan Size: " + toMegabytes(titanSize) + " Mb");
 	}
 
-    private float p2b(long pixels) {
-        return pixels / 1024.0f / 1024.0f;
+    private float toMegabytes(long bytes) {
+        return bytes / 1024.0f / 1024.0f;
     }
 
-    public void PrepareAndStartStage(int levelIndex, int stageIngex, bool isCareerMode = true)
+    public void PrepareAndStartStage(int levelIndex, int stageIndex, bool isCareerMode = true)
     {
 		PauseHelper.IsPaused = false;
 
         currentLevelIndex = levelIndex;
-        currentStageIndex = stageIngex;
+        currentStageIndex = stageIndex;
 
         prevLevelIndex = levelIndex;
-        prevStageIndex = stageIngex;
+        prevStageIndex = stageIndex;
 
         monkey.gameObject.SetActiveRecursively(true);
         monkey.setPosition(Levels[currentLevelIndex].MonkeyPosition);
 
 		isCareer = isCareerMode;
 		SetBackgroundImage (currentLevelIndex);
-		float backgroundOffset = -this.HealthBar.Background.size.x * 0.1f; 
-		float rightBackgroundOffset = MetricProvider.GamePlaySize.x-50;
-		float healthBarOffset = MetricProvider.GamePlaySize.x -150;
+		float healthBarOffset = -this.HealthBar.Background.size.x * 0.1f; 
+		float timerOffset = MetricProvider.GamePlaySize.x-50;
+		float friendlyBarOffset = MetricProvider.GamePlaySize.x -150;
 
         this.HealthBar.gameObject.SetActiveRecursively(true);
-        this.HealthBar.transform.position = new Vector2(backgroundOffset, this.HealthBar.transform.position.y);
+        this.HealthBar.transform.position = new Vector2(healthBarOffset, this.HealthBar.transform.position.y);
         this.HealthBar.Percent = 100;
 
 		float pauseButtonOffset = -MetricProvider.GamePlaySize.x+100;
@@ -267,10 +267,10 @@ public class SceneReferences : MonoBehaviour
 		PauseButton.gameObject.SetActiveRecursively(true);
 
         this.Timer.gameObject.SetActiveRecursively(true);
-		this.Timer.transform.position = new Vector3(rightBackgroundOffset,this.Timer.transform.position.y,this.Timer.transform.position.z);
+		this.Timer.transform.position = new Vector3(timerOffset,this.Timer.transform.position.y,this.Timer.transform.position.z);
 
 		this.FriendlyBar.gameObject.SetActiveRecursively(true);
-		this.FriendlyBar.transform.position = new Vector3(healthBarOffset,this.FriendlyBar.transform.position.y,this.FriendlyBar.transform.position.z);
+		this.FriendlyBar.transform.position = new Vector3(friendlyBarOffset,this.FriendlyBar.transform.position.y,this.FriendlyBar.transform.position.z);
         this.FriendlyBar.Value = 3;
 
         this.StopCoroutine("LevelPlayer");
@@ -323,7 +323,7 @@ public class SceneReferences : MonoBehaviour
 			isAdShowing = true;
 		}
 
-		int tutorialIndex = isCareer ? getTutorialIndexForLevel (levelIndex, stageIngex) : -1;
+		int tutorialIndex = isCareer ? getTutorialIndexForLevel (levelIndex, stageIndex) : -1;
 		bool tutorialSeen = tutorialIndex != -1 ? Settings.hasSeenMosquito [tutorialIndex] : true;
 		if (!tutorialSeen) {
 			PauseStage ();

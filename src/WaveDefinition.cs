@@ -54,44 +54,44 @@ public class WaveDefinition : MonoBehaviour, IPositionProvider
         // when the first entry has DuplicateMosquitos set.
         if(this.PositionProvider != null)
         {
-            bool r = !this.RandomMosquitoCount.IsEmpty();
+            bool hasRandomCount = !this.RandomMosquitoCount.IsEmpty();
             if(!this.RandomMosquitoCount.IsEmpty())
             {
                 this.PositionProvider.SetTotalCount(this.RandomMosquitoCount.Random());
             }
-            bool s = (this.PositionProvider.GetTotalCount() > this.Mosquitos.Length);
-            bool o = ((this.Mosquitos.Length > 0) && this.Mosquitos[0].DuplicateMosquitos);
+            bool wantsMoreSlots = (this.PositionProvider.GetTotalCount() > this.Mosquitos.Length);
+            bool duplicates = ((this.Mosquitos.Length > 0) && this.Mosquitos[0].DuplicateMosquitos);
             // Rebuild when the provider wants more slots than there are entries, or when a random
             // count was drawn (even if that count is smaller).
-            if (o && (s || r))
+            if (duplicates && (wantsMoreSlots || hasRandomCount))
             {
-                MosquitoInWave[] m = new MosquitoInWave[this.PositionProvider.GetTotalCount()];
+                MosquitoInWave[] resized = new MosquitoInWave[this.PositionProvider.GetTotalCount()];
                 for(int i = 0; i < this.PositionProvider.GetTotalCount(); i++)
                 {
                     // With a random count each slot takes a random entry. Otherwise entries are
                     // copied in order and the extra slots repeat the first one.
                     if (!this.RandomMosquitoCount.IsEmpty())
                     {
-                        int d = UnityEngine.Random.Range(0, this.Mosquitos.Length);
-                        m[i] = this.Mosquitos[d];
+                        int randomIndex = UnityEngine.Random.Range(0, this.Mosquitos.Length);
+                        resized[i] = this.Mosquitos[randomIndex];
                     }
                     else if (i < this.Mosquitos.Length)
                     {
-                        m[i] = this.Mosquitos[i];
+                        resized[i] = this.Mosquitos[i];
                     }
                     else
                     {
-                        m[i] = this.Mosquitos[0];
+                        resized[i] = this.Mosquitos[0];
                     }
                 }
                 // With exactly two entries, say 5 slots, the result is [A,A,A,A,B], so the second
                 // type appears only once, in the last slot.
                 if (this.Mosquitos.Length == 2 && this.PositionProvider.GetTotalCount() > 2 && this.RandomMosquitoCount.IsEmpty())
                 {
-                    m[1] = this.Mosquitos[0];
-                    m[m.Length - 1] = this.Mosquitos[1];
+                    resized[1] = this.Mosquitos[0];
+                    resized[resized.Length - 1] = this.Mosquitos[1];
                 }
-                this.Mosquitos = m;
+                this.Mosquitos = resized;
             }
         }
         insects = new InsectBase[Mosquitos.Length];
@@ -200,12 +200,12 @@ public class WaveDefinition : MonoBehaviour, IPositionProvider
 
     private float CalculateMultiplier(params float[] multipliers)
     {
-        float v = 1f;
+        float result = 1f;
         foreach ( float m in multipliers)
         {
-            v *= (m == 0f ? 1f : m);
+            result *= (m == 0f ? 1f : m);
         }
-        return v;
+        return result;
     }
 
     public void AddMosquitoOverride(MosquitoOverride @override)

@@ -258,13 +258,13 @@ namespace Assets._Scripts.Infrastructure.Screen
         /// </summary>
         private TransitionDescriptor GetTransitionDescriptor(GameScreen screen)
         {
-            TransitionDescriptor retVal = null;
+            TransitionDescriptor descriptor = null;
             
-            TransitionDescriptors.TryGetValue(TopScreen.ToId(screen), out retVal);
-            if(retVal != null) return retVal;
+            TransitionDescriptors.TryGetValue(TopScreen.ToId(screen), out descriptor);
+            if(descriptor != null) return descriptor;
             
-            TransitionDescriptors.TryGetValue(screen.ToId(TopScreen), out retVal);
-            if (retVal != null) return retVal.Reverse();
+            TransitionDescriptors.TryGetValue(screen.ToId(TopScreen), out descriptor);
+            if (descriptor != null) return descriptor.Reverse();
 
             return TransitionDescriptor.Default;
         }
