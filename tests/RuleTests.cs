@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The rules the jobs rest on, tested in-process; the scene is built only where a rule needs it.</summary>
+/// <summary>The game's rules, tested in-process; the scene is built only where a rule needs it.</summary>
 public class RuleTests : System.IDisposable
 {
     readonly List<GameObject> created = new List<GameObject>();

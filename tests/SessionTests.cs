@@ -3,8 +3,8 @@ using System.Linq;
 using System.Xml.Linq;
 using Xunit;
 
-/// <summary>One test a job, through the example host as a user runs it.</summary>
-public class JobTests
+/// <summary>What a user does, typed into the example host as a user runs it.</summary>
+public class SessionTests
 {
     static readonly string[] ToFirstStage = { "tap Adults", "wait 1", "tap Level 1", "wait 1", "tap Stage 1", "wait 1" };
 
