@@ -11,7 +11,7 @@ using UnityEngine;
 public class InputDispatcher : MonoBehaviour
 {
 	/// <summary>
-	/// Never read or written by the code shown here.
+	/// Never read or written.
 	/// </summary>
 	private static int enabledCount;
 	/// <summary>
